@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.InteropServices;
+
+
+
+
+namespace BririDex
+{
+    /// <summary>
+    /// COM IServiceProvider declared by its interface ID; the GUID and method order must match the
+    /// native definition.
+    /// </summary>
+    [ComImport(),
+    Guid("6d5140c1-7436-11ce-8034-00aa006009fa"),
+    InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    internal interface IServiceProvider
+    {
+      [return: MarshalAs(UnmanagedType.IUnknown)]
+        object QueryService(ref Guid guidService, ref Guid riid);
+    }
+
+    /// <summary>
+    /// COM IOleCommandTarget; the methods must stay in native vtable order, QueryStatus before
+    /// Exec.
+    /// </summary>
+    [ComImport(), Guid("b722bccb-4e68-101b-a2bc-00aa00404770"),
+    InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IOleCommandTarget
+    {
+        /// <summary>
+        /// SizeParamIndex = 1 tells the marshaller that cCmds gives the length of prgCmds.
+        /// </summary>
+        void QueryStatus(ref Guid pguidCmdGroup, uint cCmds, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] OLECMD[] prgCmds, ref OLECMDTEXT CmdText);
+        void Exec(ref Guid pguidCmdGroup, uint nCmdId, uint nCmdExecOpt, ref object pvaIn, ref object pvaOut);
+
+    }
+}
