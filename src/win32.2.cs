@@ -34,4 +34,26 @@ namespace BririDex
         void Exec(ref Guid pguidCmdGroup, uint nCmdId, uint nCmdExecOpt, ref object pvaIn, ref object pvaOut);
 
     }
+
+    /// <summary>
+    /// Native OLECMD: a command ID and the flags QueryStatus returns for it.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct OLECMD
+    {
+        public uint cmdID;
+        public uint cmdf;
+    }
+
+    /// <summary>
+    /// Native OLECMDTEXT; rgwz is the first character of the caller's cwBuf-long text buffer.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct OLECMDTEXT
+    {
+        public uint cmdtextf;
+        public uint cwActual;
+        public uint cwBuf;
+        public char rgwz;
+    }
 }

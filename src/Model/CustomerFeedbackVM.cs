@@ -10,8 +10,6 @@ using System.Management;
 
 using HP.SupportFramework.UI.Navigation;
 using HP.SupportFramework.UI.ViewModel;
-using HP.SupportFramework.UI.Views;
-using HP.SupportFramework.Common;
 using HP.SupportFramework.Localization;
 using BririDex.Model;
 

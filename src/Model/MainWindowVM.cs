@@ -5,8 +5,6 @@ using System.Windows.Input;
 
 using HP.SupportFramework.UI.Navigation;
 using HP.SupportFramework.UI.ViewModel;
-using HP.SupportFramework.UI.Views;
-using HP.SupportFramework.Common;
 using HP.SupportFramework.Localization;
 using HP.SupportFramework.HPSFReporting;
 using BririDex.Views;

@@ -12,9 +12,6 @@ using Microsoft.Win32;
 using System.Reflection;
 using System.IO;
 
-using HP.SupportFramework.CoreService;
-using HP.SupportFramework.Common;
-using HP.SupportFramework.Common.Notification;
 using HP.SupportFramework.Common.AppProperties;
 using HP.SupportFramework.Common.Utilities;
 using HP.SupportFramework.Common.Security;
@@ -141,7 +138,7 @@ namespace BririDex.Model
                     navPara +
                     "&Cc=" + SupportAssistantCommon.HPSFCountry +
                     "&Lc=" + SharedCommon.GetDeviceServiceMappedLocale().LanguageCode + 
-                    "&SpecVer=" + HP.SupportFramework.CoreService.CFNPSSpecs.SpecVer +
+                    "&SpecVer=" + CFNPSSpecs.SpecVer +
                     "&Hpsa=" + SupportAssistantCommon.ApplicationVersion +
                     "&Pn=" + HttpUtility.UrlEncode(ProductNumber) +
                     "&Pl=" + HttpUtility.UrlEncode(ProductLineCode) +

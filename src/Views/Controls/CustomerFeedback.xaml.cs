@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using BririDex.Model;
 
 namespace BririDex.Views.Controls
 {
@@ -8,10 +10,13 @@ namespace BririDex.Views.Controls
     public partial class CustomerFeedback : UserControl
     {         
         /// <summary>
-        /// The view is an empty grid; the constructor only loads its markup.
+        /// FeedbackType2 raises no change event, so it is set before the markup binds the labels.
         /// </summary>
         public CustomerFeedback()
         {
+            CustomerFeedbackVM viewModel = new CustomerFeedbackVM();
+            viewModel.FeedbackType2 = (Application.Current as App).saveData.FeedbackType;
+            DataContext = viewModel;
             InitializeComponent();
         }
     }

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using BririDex.Model;
 
 namespace BririDex.Views.Overlays
 {
@@ -7,11 +8,9 @@ namespace BririDex.Views.Overlays
     /// </summary>
     public partial class PrivacyOverlay : UserControl
     {
-        /// <summary>
-        /// The view is an empty grid; the constructor only loads its markup.
-        /// </summary>
         public PrivacyOverlay()
         {
+            DataContext = new PrivacyOverlayVM();
             InitializeComponent();
         }
     }
