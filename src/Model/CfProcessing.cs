@@ -240,9 +240,8 @@ namespace BririDex.Model
 
             DateTime utcDateTime = DateTime.UtcNow;
             // The invariant culture keeps the format the same on every locale, for example
-            // "03/07/2024 02:05:09 UTC". Note that hh is the 12-hour clock and there is no AM/PM
-            // marker.
-            string formattedString = utcDateTime.ToString("MM/dd/yyyy hh:mm:ss UTC", CultureInfo.InvariantCulture);
+            // "03/07/2024 14:05:09 UTC", on the 24-hour clock.
+            string formattedString = utcDateTime.ToString("MM/dd/yyyy HH:mm:ss UTC", CultureInfo.InvariantCulture);
 
             // The same value is written as both start and end in the XML.
             saveDataLocal.DateCollected = formattedString;
@@ -761,8 +760,8 @@ namespace BririDex.Model
                     // ToLower keeps the length the same for these ASCII keys.
                     Int32 indx = initContents.ToLower().IndexOf(searchStr.ToLower());
 
-                    // A match at offset 0, meaning the very first line, is not accepted.
-                    if (indx > 0)
+                    // A match at offset 0, on the very first line, counts too.
+                    if (indx >= 0)
                     {
                         // The value must end with a carriage return, so a key on an unterminated
                         // last line gives "".

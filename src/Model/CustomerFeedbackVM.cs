@@ -237,14 +237,12 @@ namespace BririDex.Model
         {
             get
             {
-                // On the first read the default text is returned even when the saved type is "4";
-                // the type "4" text is only loaded from the second read onward.
+                // The saved type "4" swaps in its own text on every read, the first one included.
                 if (_optionYes1 == null)
                 {
                     _optionYes1 = Translations.Instance.GetTranslationFromKey("Cust_Fbck_loc_fine_as_is");
-                    return _optionYes1;
                 }
-                else if ((App.Current as App).saveData.FeedbackType == "4")
+                if ((App.Current as App).saveData.FeedbackType == "4")
                 {
                     _optionYes1 = Translations.Instance.GetTranslationFromKey("Cust_Fbck_loc_fine_as_is_BNBGen");
                     return _optionYes1;

@@ -398,7 +398,7 @@ namespace BririDex.Model
                         {
                             // The serial number shown in the UI selects the per-device registry
                             // key that holds ProductLineCode.
-                            string regPath = "Software" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport\\Devices\\" + sn;
+                            string regPath = "Software\\" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport\\Devices\\" + sn;
 
                             pl = ServerUtil.GetValueAsString(regPath, "ProductLineCode", false);
                         }
@@ -410,7 +410,7 @@ namespace BririDex.Model
                         if (!SupportAssistantCommon.IsHPMachine)
                             return string.Empty;
 
-                        string keyPl = "Software" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport";
+                        string keyPl = "Software\\" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport";
                         pl = ServerUtil.GetValueAsString(keyPl, "ProductLine", false);
 
                         // The product line must begin with 11 word characters. Characters 9 and 10
