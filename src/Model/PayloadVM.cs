@@ -1,3 +1,4 @@
+using System;
 using HP.SupportFramework.UI.ViewModel;
 
 namespace BririDex.Model
@@ -20,5 +21,22 @@ namespace BririDex.Model
         public string DateCollected { get; set; }
         public string Nav { get; set; }           
 
+        /// <summary>
+        /// Lists the fields, one Name=Value a line, in the order they are declared
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Join(Environment.NewLine,
+                "FeedbackType=" + FeedbackType,
+                "SourceId=" + SourceId,
+                "PcTargetId=" + PcTargetId,
+                "ModelNumber=" + ModelNumber,
+                "ContextId_newSourcePoint=" + ContextId_newSourcePoint,
+                "ContextRevision_newContext=" + ContextRevision_newContext,
+                "QuestionaireInfo=" + QuestionaireInfo,
+                "Comments=" + Comments,
+                "DateCollected=" + DateCollected,
+                "Nav=" + Nav);
+        }
     }
 }
