@@ -107,6 +107,7 @@ namespace BririDex.Model
         {
             _privacyVisibility = false;
             OnPropertyChanged("PrivacyVisibility");
+            HP.SupportFramework.UI.Navigation.Navigator.SetOverlayVisibility(false);
         }
         private void ShowPrivacyWindow(object obj)
         {
@@ -213,8 +214,7 @@ namespace BririDex.Model
         }
 
         /// <summary>
-        /// Reports the second "yes" option whenever the first is unchecked, including when a "no"
-        /// option or nothing at all is selected.
+        /// Reports the checked option, "yes" or "no"; with nothing checked the option is left blank.
         /// </summary>
         public string TextValue
         {
@@ -223,8 +223,18 @@ namespace BririDex.Model
                 string selectedOption = null;
                 if (RadioYes1IsCheck == true)
                     selectedOption = OptionYes1;
-                else
+                else if (RadioYes2IsCheck == true)
                     selectedOption = OptionYes2;
+                else if (RadioNo1IsCheck == true)
+                    selectedOption = OptionNo1;
+                else if (RadioNo2IsCheck == true)
+                    selectedOption = OptionNo2;
+                else if (RadioNo3IsCheck == true)
+                    selectedOption = OptionNo3;
+                else if (RadioNo4IsCheck == true)
+                    selectedOption = OptionNo4;
+                else if (RadioNo5IsCheck == true)
+                    selectedOption = OptionNo5;
                 return string.Format("You have selected {0}", selectedOption);
             }
         }

@@ -460,9 +460,9 @@ namespace BririDex.Model
                 {
                     string sn = (string)ac.GetCurrentPropertyValue(AutomationElement.HelpTextProperty);
                     // The help text is expected to hold "[" followed by one extra character, then
-                    // the value, ending at the next space. Any other shape makes Substring throw,
-                    // which yields empty.
+                    // the value, ending at the next space. Any other shape yields empty.
                     int beginIndex = sn.IndexOf("[");
+                    if (beginIndex < 0) return string.Empty;
                     int endIndex = sn.IndexOf(" ", beginIndex + 2);
                     return sn.Substring(beginIndex + 2, endIndex - beginIndex - 2);
                 }
@@ -492,6 +492,7 @@ namespace BririDex.Model
                 {
                     string sn = (string)ac.GetCurrentPropertyValue(AutomationElement.HelpTextProperty);
                     int beginIndex = sn.IndexOf("[");
+                    if (beginIndex < 0) return string.Empty;
                     // Unlike the serial number, the value here ends at " ]", so it may contain
                     // single spaces.
                     int endIndex = sn.IndexOf(" ]", beginIndex + 2);

@@ -615,18 +615,20 @@ namespace BririDex.Views
             {
                 foreach (string key in _CFConfig.CurrentTemplate.RadioGroups.Keys)
                 {
+                    bool answered = false;
                     foreach (System.Windows.Forms.HtmlElement input in currentDoc.GetElementsByTagName("input"))
                     {
                         //find the "selected" input value in each RadioGroup
                         if (input.GetAttribute("name") == key && input.GetAttribute("checked") == "True")
                         {
                             queryString = queryString + "&" + key + "=" + HttpUtility.UrlEncode(input.GetAttribute("value"));
+                            answered = true;
                         }
                     }
 
                     // An unanswered group still produces "&key=", so every group appears in the
                     // result.
-                    if (!queryString.Contains(key))
+                    if (!answered)
                     {
                         //this means that there's an optional RadioGroup that was not answered
                         queryString = queryString + "&" + key + "=";

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using BririDex.Model;
+using HP.SupportFramework.UI.Navigation;
 using Xunit;
 
 namespace BririDex.Tests
@@ -20,6 +23,26 @@ namespace BririDex.Tests
                 questionnaire.RadioNo2IsCheck, questionnaire.RadioNo3IsCheck, questionnaire.RadioNo4IsCheck, questionnaire.RadioNo5IsCheck
             });
             Assert.True(questionnaire.IsSubmitEnabled);
+        }
+
+        [Fact]
+        public void ClosingThePrivacyLinkHidesTheOverlayItShowed()
+        {
+            CustomerFeedbackVM questionnaire = new CustomerFeedbackVM();
+            List<object> overlayShown = new List<object>();
+            EventHandler record = (sender, args) => overlayShown.Add(sender);
+            Navigator.OverlayVisibilityChanged += record;
+            try
+            {
+                questionnaire.LinkBtn.Execute(null);
+                questionnaire.CloseLinkBtn.Execute(null);
+            }
+            finally
+            {
+                Navigator.OverlayVisibilityChanged -= record;
+            }
+
+            Assert.Equal(new object[] { true, false }, overlayShown);
         }
 
         [Fact]
