@@ -60,7 +60,7 @@ namespace BririDex.Model
         /// </summary>
         public bool LoadSpec()
         {
-            bool fileMissing = false;
+            bool specLoaded = false;
             // download the web spec
             MyWebClient webClient = new MyWebClient();
             try
@@ -105,7 +105,7 @@ namespace BririDex.Model
                     DebugLog.LogDebugMessage("Current template name: " + CurrentTemplate.Name);
                 }
 
-                fileMissing = true;
+                specLoaded = true;
             }
             catch (System.Net.WebException ex)
             {
@@ -117,13 +117,13 @@ namespace BririDex.Model
                     Report.ExceptionText = "LoadSpec error: " + ex.Message;
                 }
 
-                fileMissing = false; // let the calling function know there is an issue
+                specLoaded = false; // let the calling function know there is an issue
             }
             catch (System.Exception ex)
             {
                 Report.ExceptionText = "LoadSpec error: " + ex.Message;
 
-                fileMissing = false; // let the calling function know there is an issue
+                specLoaded = false; // let the calling function know there is an issue
             }
             finally
             {
@@ -131,7 +131,7 @@ namespace BririDex.Model
             }
 
             // returns true if spec file is downloaded and parsed from web
-            return fileMissing;
+            return specLoaded;
         }
 
         public class CFTemplate

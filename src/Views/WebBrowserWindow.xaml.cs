@@ -263,17 +263,17 @@ namespace BririDex.Views
         }
 
         /// <summary>
-        /// Runs on a background thread. LoadSpec returns true on success, despite the variable
-        /// name; any failure, including an exception, ends in Environment.Exit.
+        /// Runs on a background thread. LoadSpec returns true on success; any failure, including
+        /// an exception, ends in Environment.Exit.
         /// </summary>
         private void LoadHtml()
         {
-            bool fileMissing = false;
+            bool specLoaded = false;
 
             try
             {
                 _CFConfig = new CFNPSSpecs();
-                fileMissing = _CFConfig.LoadSpec();
+                specLoaded = _CFConfig.LoadSpec();
 
                 if (_CFConfig.EnglishOnly)
                 {
@@ -295,7 +295,7 @@ namespace BririDex.Views
                     }
                 }
 
-                if (fileMissing)
+                if (specLoaded)
                 {
                     // load from web to delegate image asset query from local to web
                     // to avoid of missing image assets. 
@@ -319,10 +319,10 @@ namespace BririDex.Views
             catch
             {
                 // An exception counts as a failed load and falls through to the exit below.
-                fileMissing = false;
+                specLoaded = false;
             }
 
-            if (!fileMissing)
+            if (!specLoaded)
             {
                 // exit
                 if (DebugLog.IsDebug)
