@@ -25,11 +25,10 @@ namespace BririDex.Model
         public void SendInputData(CustomerFeedbackVM obj)
         {
             cfVM = obj;
-            PayloadVM saveDataCee = new PayloadVM();
             // This is the App's shared payload object, not a copy. PopulateSaveData appends
             // ";Brand=..." to its PcTargetId, so each submit in the same session adds another
             // Brand entry.
-            saveDataCee = (System.Windows.Application.Current as App).saveData; // in App.xaml.cs
+            PayloadVM saveDataCee = (System.Windows.Application.Current as App).saveData; // in App.xaml.cs
 
             try
             {
@@ -238,13 +237,10 @@ namespace BririDex.Model
                 DebugMessage("Error getting model number" + except.Message);
             }
 
-            DateTime utcDateTime = DateTime.UtcNow;
             // The invariant culture keeps the format the same on every locale, for example
             // "03/07/2024 14:05:09 UTC", on the 24-hour clock.
-            string formattedString = utcDateTime.ToString("MM/dd/yyyy HH:mm:ss UTC", CultureInfo.InvariantCulture);
-
             // The same value is written as both start and end in the XML.
-            saveDataLocal.DateCollected = formattedString;
+            saveDataLocal.DateCollected = DateTime.UtcNow.ToString("MM/dd/yyyy HH:mm:ss UTC", CultureInfo.InvariantCulture);
         }  // end PopulateSaveData
 
         /// <summary>
@@ -254,9 +250,8 @@ namespace BririDex.Model
         {
             try
             {
-                RegistryKey ceeKey = null;
                 // The 64-bit registry view is tried first, then the WOW6432Node copy.
-                ceeKey = Registry.LocalMachine.OpenSubKey("Software\\MELLADOR\\SDPApp", false);
+                RegistryKey ceeKey = Registry.LocalMachine.OpenSubKey("Software\\MELLADOR\\SDPApp", false);
                 if (ceeKey == null)
                 {
                     ceeKey = Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\MELLADOR\\SDPApp", false);
@@ -296,7 +291,7 @@ namespace BririDex.Model
                 oInfo.Arguments = "CFASL";
                 // The launch does not wait for the uploader. It finds the .cee file on its own
                 // after this returns.
-                System.Diagnostics.Process oProcess = System.Diagnostics.Process.Start(oInfo);
+                System.Diagnostics.Process.Start(oInfo);
             }
             catch (Exception except)
             {

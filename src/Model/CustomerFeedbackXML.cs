@@ -65,8 +65,7 @@ namespace BririDex.Model
             MyWebClient webClient = new MyWebClient();
             try
             {
-                string urlCFSpecXml = "";
-                urlCFSpecXml = ServerUtil.CFBaseURL + "CFNPSSpecs2.xml";
+                string urlCFSpecXml = ServerUtil.CFBaseURL + "CFNPSSpecs2.xml";
                 string specRawDoc = webClient.DownloadString(urlCFSpecXml);
                 XmlDocument cfNPSSpecsXmlDoc = new XmlDocument();
                 // With no resolver, external DTDs and entities in the downloaded XML are not
@@ -78,7 +77,7 @@ namespace BririDex.Model
                 SpecVer = cfNPSSpecsXmlDoc.DocumentElement.SelectSingleNode("Properties/Version").InnerText;
 
                 // English Only
-                this.EnglishOnly = string.Compare(cfNPSSpecsXmlDoc.DocumentElement.SelectSingleNode("Properties/EnglishOnly").InnerText, "True", true) == 0 ? true : false;
+                this.EnglishOnly = string.Compare(cfNPSSpecsXmlDoc.DocumentElement.SelectSingleNode("Properties/EnglishOnly").InnerText, "True", true) == 0;
 
                 Templates = new List<CFTemplate>();
 

@@ -24,10 +24,8 @@ namespace BririDex.Model
                 }
 
 
-                String serverName = string.Empty;
-
                 // Get URL from where CPSS was downloaded
-                serverName = ServerUtil.GetValueAsString(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\CPSS8", "ServerNameUI");
+                String serverName = ServerUtil.GetValueAsString(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\CPSS8", "ServerNameUI");
 
                 //Use the default server when above URL is not available
                 if (string.IsNullOrEmpty(serverName))
