@@ -590,14 +590,14 @@ namespace BririDex.Views
         private void Body_KeyDown(object sender, System.Windows.Forms.HtmlElementEventArgs e)
         {
             // Setting ReturnValue to false cancels the browser's own handling of this key.
-            if (e.KeyPressedCode == 0x74)
+            if (e.KeyPressedCode == (int)System.Windows.Forms.Keys.F5)
             {
                 e.ReturnValue = false;
             }
 
             // Keys typed inside the HTML do not reach the WPF PreviewKeyDown, so Escape and Alt+F4
             // are checked here too.
-            if ((Keyboard.IsKeyDown(Key.Escape) || ((Keyboard.Modifiers == ModifierKeys.Alt && e.KeyPressedCode == 115))))
+            if ((Keyboard.IsKeyDown(Key.Escape) || ((Keyboard.Modifiers == ModifierKeys.Alt && e.KeyPressedCode == (int)System.Windows.Forms.Keys.F4))))
             {
                 PreSendReport();
                 Owner.Close();
