@@ -58,12 +58,12 @@ namespace BririDex.Model
                 appDataPath += "\\";
                 // The file name carries the current time of day, so a second submit at a different
                 // second writes a separate file instead of overwriting the first.
-                string appDataPathword = appDataPath + "GARBENO" + String.Format("{0:hhhmmss}", DateTime.Now) + ".xml";
-                Save(appDataPathword, saveDataCee);
+                string xmlFilePath = appDataPath + "GARBENO" + String.Format("{0:hhhmmss}", DateTime.Now) + ".xml";
+                Save(xmlFilePath, saveDataCee);
 
                 //ceement asset point event file naming convention
                 CRC32Util oCRC32 = new CRC32Util();
-                FileStream fileIn = new FileStream(appDataPathword, FileMode.Open);
+                FileStream fileIn = new FileStream(xmlFilePath, FileMode.Open);
                 BinaryReader reader = new BinaryReader(fileIn);
                 // The whole saved XML is read back and its CRC32 names the event file. Identical
                 // content gives an identical name, and the name changes whenever any byte of the
@@ -73,7 +73,7 @@ namespace BririDex.Model
 
                 // File.Copy throws if a .cee with this checksum is already there. The outer catch
                 // then skips the upload launch and the delete below, so the .xml stays behind.
-                File.Copy(appDataPathword, appDataPath + crcReturn.ToString() + ".cee");
+                File.Copy(xmlFilePath, appDataPath + crcReturn.ToString() + ".cee");
 
                 // copy the file to the sendlogs directory
                 if (getSendLogKey())
@@ -88,13 +88,13 @@ namespace BririDex.Model
                         Directory.CreateDirectory(logSendPath);
                     }
                     catch { }
-                    File.Copy(appDataPathword, logSendPath + crcReturn.ToString() + ".cee");
+                    File.Copy(xmlFilePath, logSendPath + crcReturn.ToString() + ".cee");
                 }
                 CallCeement();
 
                 // The temporary .xml is removed only after both copies and the launch attempt. Any
                 // exception before this point leaves it on disk.
-                File.Delete(appDataPathword);
+                File.Delete(xmlFilePath);
             }
             catch (Exception except)
             {
@@ -324,18 +324,18 @@ namespace BririDex.Model
         }
         // Save the saveData object via the XmlDocument class
         //
-        public bool Save(String fileName, PayloadVM saveData2)
+        public bool Save(String fileName, PayloadVM saveData)
         {
             // Save always returns true. Failures show up as exceptions from PopulateXML.
             XmlDocument xmlDoc = new XmlDocument();
 
-            PopulateXML(xmlDoc, fileName, saveData2);
+            PopulateXML(xmlDoc, fileName, saveData);
 
             return true;
         }  // end Save method
 
         #region populateXML
-        private void PopulateXML(XmlDocument xmlDoc, String fileName, PayloadVM saveData2)
+        private void PopulateXML(XmlDocument xmlDoc, String fileName, PayloadVM saveData)
         {
             // Make and add main tag
             XmlNode node = xmlDoc.CreateElement("payload");
@@ -361,7 +361,7 @@ namespace BririDex.Model
             XmlAttribute attributeValue = xmlDoc.CreateAttribute("value");
             //set value of attribute
             attribute.Value = "feedbackType";
-            attributeValue.Value = saveData2.FeedbackType;     //passed in
+            attributeValue.Value = saveData.FeedbackType;     //passed in
 
             //appending attribute
             childNode.Attributes.Append(attribute);
@@ -375,7 +375,7 @@ namespace BririDex.Model
             attributeValue = xmlDoc.CreateAttribute("value");
             //set value of attribute
             attribute.Value = "start";
-            attributeValue.Value = saveData2.DateCollected;  //passed in
+            attributeValue.Value = saveData.DateCollected;  //passed in
 
             //appending attribute
             childNode.Attributes.Append(attribute);
@@ -389,7 +389,7 @@ namespace BririDex.Model
             attributeValue = xmlDoc.CreateAttribute("value");
             //set value of attribute
             attribute.Value = "end";
-            attributeValue.Value = saveData2.DateCollected;  //passed in
+            attributeValue.Value = saveData.DateCollected;  //passed in
 
             //appending attribute
             childNode.Attributes.Append(attribute);
@@ -411,35 +411,35 @@ namespace BririDex.Model
             rootNode.AppendChild(childNode);
 
             // create new payload node 
-            XmlNode rootNode2 = xmlDoc.CreateElement("element");
-            node.AppendChild(rootNode2);
+            XmlNode elementNode = xmlDoc.CreateElement("element");
+            node.AppendChild(elementNode);
 
             attribute = xmlDoc.CreateAttribute("name");
             attribute.Value = "systemInfo";
-            rootNode2.Attributes.Append(attribute);
+            elementNode.Attributes.Append(attribute);
             XmlAttribute attributeType = xmlDoc.CreateAttribute("type");
             attributeType.Value = "PCDetails";
-            rootNode2.Attributes.Append(attributeType);
+            elementNode.Attributes.Append(attributeType);
             XmlAttribute attributeSequenceId = xmlDoc.CreateAttribute("sequence-id");
             attributeSequenceId.Value = "1";
-            rootNode2.Attributes.Append(attributeSequenceId);
+            elementNode.Attributes.Append(attributeSequenceId);
 
             childNode = xmlDoc.CreateElement("attribute");
-            rootNode2.AppendChild(childNode);
+            elementNode.AppendChild(childNode);
 
             //creating attribute
             attribute = xmlDoc.CreateAttribute("name");
             //set value of attribute
             attributeValue = xmlDoc.CreateAttribute("value");
             attribute.Value = "modelNumber";
-            attributeValue.Value = saveData2.ModelNumber;  //passed in
+            attributeValue.Value = saveData.ModelNumber;  //passed in
 
             //appending attribute
             childNode.Attributes.Append(attribute);
             childNode.Attributes.Append(attributeValue);
             // PcTargetId holds "name=value" pairs separated by ';'. For example, "a=1;Brand=X"
             // becomes two attribute elements.
-            string[] PcTargetsArr = saveData2.PcTargetId.Split(_delimiterCharsSemiColon);
+            string[] PcTargetsArr = saveData.PcTargetId.Split(_delimiterCharsSemiColon);
             for (short i = 0; i < PcTargetsArr.Length; i++)
             {
                 //Create name/value tags 
@@ -457,7 +457,7 @@ namespace BririDex.Model
                 {
                     // The element is attached only for valid pairs. Empty pieces, such as the one
                     // after a trailing ';', add nothing.
-                    rootNode2.AppendChild(childNode);
+                    elementNode.AppendChild(childNode);
                     attribute.Value = PcTargetsArrSub[0];
                     attributeValue.Value = PcTargetsArrSub[1];
 
@@ -469,29 +469,29 @@ namespace BririDex.Model
 
             /////////////////////////////////////////////////////////////////
             // create new payload node 
-            rootNode2 = xmlDoc.CreateElement("element");
-            node.AppendChild(rootNode2);
+            elementNode = xmlDoc.CreateElement("element");
+            node.AppendChild(elementNode);
 
             attribute = xmlDoc.CreateAttribute("name");
             attribute.Value = "source";
-            rootNode2.Attributes.Append(attribute);
+            elementNode.Attributes.Append(attribute);
             attributeType = xmlDoc.CreateAttribute("type");
             attributeType.Value = "sourceDetails";
-            rootNode2.Attributes.Append(attributeType);
+            elementNode.Attributes.Append(attributeType);
             attributeSequenceId = xmlDoc.CreateAttribute("sequence-id");
             attributeSequenceId.Value = "2";
-            rootNode2.Attributes.Append(attributeSequenceId);
+            elementNode.Attributes.Append(attributeSequenceId);
 
             //Create part of the payload 
             childNode = xmlDoc.CreateElement("attribute");
-            rootNode2.AppendChild(childNode);
+            elementNode.AppendChild(childNode);
 
             //creating attribute
             attribute = xmlDoc.CreateAttribute("name");
             //set value of attribute
             attributeValue = xmlDoc.CreateAttribute("value");
             attribute.Value = "launchPoint";
-            attributeValue.Value = saveData2.SourceId;  //passed in
+            attributeValue.Value = saveData.SourceId;  //passed in
 
             //appending attribute
             childNode.Attributes.Append(attribute);
@@ -499,14 +499,14 @@ namespace BririDex.Model
 
             //Create part of the payload 
             childNode = xmlDoc.CreateElement("attribute");
-            rootNode2.AppendChild(childNode);
+            elementNode.AppendChild(childNode);
 
             //creating attribute
             attribute = xmlDoc.CreateAttribute("name");
             //set value of attribute
             attributeValue = xmlDoc.CreateAttribute("value");
             attribute.Value = "contextId";
-            attributeValue.Value = saveData2.ContextId_newSourcePoint;  //passed in
+            attributeValue.Value = saveData.ContextId_newSourcePoint;  //passed in
 
             //appending attribute
             childNode.Attributes.Append(attribute);
@@ -514,14 +514,14 @@ namespace BririDex.Model
 
             //Create part of the payload 
             childNode = xmlDoc.CreateElement("attribute");
-            rootNode2.AppendChild(childNode);
+            elementNode.AppendChild(childNode);
 
             //creating attribute
             attribute = xmlDoc.CreateAttribute("name");
             //set value of attribute
             attributeValue = xmlDoc.CreateAttribute("value");
             attribute.Value = "contextRevision";
-            attributeValue.Value = saveData2.ContextRevision_newContext;  //passed in
+            attributeValue.Value = saveData.ContextRevision_newContext;  //passed in
 
             //appending attribute
             childNode.Attributes.Append(attribute);
@@ -529,22 +529,22 @@ namespace BririDex.Model
 
             /////////////////////////////////////////////////////////////////
             // create new payload node 
-            rootNode2 = xmlDoc.CreateElement("element");
-            node.AppendChild(rootNode2);
+            elementNode = xmlDoc.CreateElement("element");
+            node.AppendChild(elementNode);
 
             attribute = xmlDoc.CreateAttribute("name");
             attribute.Value = "feedback";
-            rootNode2.Attributes.Append(attribute);
+            elementNode.Attributes.Append(attribute);
             attributeType = xmlDoc.CreateAttribute("type");
             attributeType.Value = "QuestionsAndComments";
-            rootNode2.Attributes.Append(attributeType);
+            elementNode.Attributes.Append(attributeType);
             attributeSequenceId = xmlDoc.CreateAttribute("sequence-id");
             attributeSequenceId.Value = "3";
-            rootNode2.Attributes.Append(attributeSequenceId);
+            elementNode.Attributes.Append(attributeSequenceId);
 
             // The same name=value parsing as the PC details. The trailing ';' in QuestionaireInfo
             // yields an empty last piece, which is skipped.
-            string[] QuestionaireInfoArr = saveData2.QuestionaireInfo.Split(_delimiterCharsSemiColon);
+            string[] QuestionaireInfoArr = saveData.QuestionaireInfo.Split(_delimiterCharsSemiColon);
             for (short i = 0; i < QuestionaireInfoArr.Length; i++)
             {
                 //Create name/value tags 
@@ -558,7 +558,7 @@ namespace BririDex.Model
 
                 if (QuestionaireInfoArrSub.Length > 1)  // entries without an equal sign are skipped
                 {
-                    rootNode2.AppendChild(childNode);
+                    elementNode.AppendChild(childNode);
                     attribute.Value = QuestionaireInfoArrSub[0];
                     attributeValue.Value = QuestionaireInfoArrSub[1];
 
@@ -569,12 +569,12 @@ namespace BririDex.Model
             }
 
             childNode = xmlDoc.CreateElement("attribute");
-            rootNode2.AppendChild(childNode);
+            elementNode.AppendChild(childNode);
             attribute = xmlDoc.CreateAttribute("name");
             attributeValue = xmlDoc.CreateAttribute("value");
             attribute.Value = "comments";
             // Comments may be null when no main option was chosen. The attribute is still written.
-            attributeValue.Value = saveData2.Comments;
+            attributeValue.Value = saveData.Comments;
             childNode.Attributes.Append(attribute);
             childNode.Attributes.Append(attributeValue);
 

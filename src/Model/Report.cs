@@ -109,8 +109,8 @@ namespace BririDex.Model
                 // The source point is split on '_': the first part goes out as App and the second
                 // as Ver. For "X_2" App is X and Ver is 2; with no underscore Ver is empty. A null
                 // source point throws here and the whole report is dropped by the catch below.
-                string[] temp = psp.Split('_');
-                string ver = temp.Length > 1 ? temp[1] : "";
+                string[] pspParts = psp.Split('_');
+                string ver = pspParts.Length > 1 ? pspParts[1] : "";
 
 
                 string hppc = SupportAssistantCommon.IsHPMachine ? "1" : "0";
@@ -130,7 +130,7 @@ namespace BririDex.Model
                 // appended raw, so any '&', '=' or space in them changes how the query string is
                 // parsed.
                 string url =
-                    "?App=" + temp[0] +
+                    "?App=" + pspParts[0] +
                     "&Ver=" + ver +
                     "&CFVer=" + CFVersion +
                     "&Lp=" + lrv +
@@ -490,13 +490,13 @@ namespace BririDex.Model
 
                 if (ac != null)
                 {
-                    string sn = (string)ac.GetCurrentPropertyValue(AutomationElement.HelpTextProperty);
-                    int beginIndex = sn.IndexOf("[");
+                    string pn = (string)ac.GetCurrentPropertyValue(AutomationElement.HelpTextProperty);
+                    int beginIndex = pn.IndexOf("[");
                     if (beginIndex < 0) return string.Empty;
                     // Unlike the serial number, the value here ends at " ]", so it may contain
                     // single spaces.
-                    int endIndex = sn.IndexOf(" ]", beginIndex + 2);
-                    return sn.Substring(beginIndex + 2, endIndex - beginIndex - 2);
+                    int endIndex = pn.IndexOf(" ]", beginIndex + 2);
+                    return pn.Substring(beginIndex + 2, endIndex - beginIndex - 2);
                 }
             }
             catch
