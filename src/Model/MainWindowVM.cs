@@ -181,7 +181,7 @@ namespace BririDex.Model
             }
         }
 
-        private UserControl _currenoverlaycontrol;
+        private UserControl _currentoverlaycontrol;
         /// <summary>
         /// Defaults to the privacy overlay until other overlay content arrives.
         /// </summary>
@@ -189,16 +189,16 @@ namespace BririDex.Model
         {
             get
             {
-                if (_currenoverlaycontrol == null)
+                if (_currentoverlaycontrol == null)
                 {
-                    _currenoverlaycontrol = new PrivacyOverlay();
+                    _currentoverlaycontrol = new PrivacyOverlay();
                 }
-                return _currenoverlaycontrol;
+                return _currentoverlaycontrol;
             }
             
             set
             {
-                _currenoverlaycontrol = value;
+                _currentoverlaycontrol = value;
                 OnPropertyChanged("OverlayContent");
             }
         }

@@ -353,17 +353,17 @@ namespace BririDex.Views
             }
         }
 
-        private Visibility _webBrowervisible;
+        private Visibility _webBrowserVisible;
         public Visibility IsWebBrowserVisible
         {
             get
             {
-                return _webBrowervisible;
+                return _webBrowserVisible;
             }
 
             set
             {
-                _webBrowervisible = value;
+                _webBrowserVisible = value;
                 OnPropertyChanged("IsWebBrowserVisible");
             }
 
